@@ -46,17 +46,17 @@ namespace MiscloseApp
 				int EntryX = (int)regKey.GetValue("EntryX", 0);
 				int EntryY = (int)regKey.GetValue("EntryY", 0);
 				this.StartPosition = FormStartPosition.Manual;
-				if (EntryX == 0 && EntryY == 0)
-				{
-					Point pt = new Point(form.Location.X + 20, form.Location.Y + 60);
-					this.Location = pt;
-				}
 				int width = (int)regKey.GetValue("EntryWidth", 400);
 				int height = (int)regKey.GetValue("EntryHeight", 350);
 				this.Size = new Size(width, height);
 				Point myPt = new Point(EntryX, EntryY);
 				this.StartPosition = FormStartPosition.Manual;
 				this.Location = myPt;
+				if (EntryX == 0 && EntryY == 0)
+				{
+					Point pt = new Point(form.Location.X + 20, form.Location.Y + 60);
+					this.Location = pt;
+				}
 			}
 			this.SizeChanged += new System.EventHandler(EntryForm_SizeChanged);
 			this.Move += new System.EventHandler(EntryForm_Move);
@@ -494,8 +494,8 @@ namespace MiscloseApp
 			}
 			PdfDocument document = new PdfDocument();
 			XGraphics gfx = XGraphics.FromPdfPage(document.AddPage());
-			XFont font = new XFont("Courier New", 10, XFontStyle.Regular);
-			XFont bfont = new XFont("Courier New", 10, XFontStyle.Bold);
+			XFont font = new XFont("Courier New", 10, XFontStyleEx.Regular);
+			XFont bfont = new XFont("Courier New", 10, XFontStyleEx.Bold);
 			double Tolerance = .01;
 
 			if (regKey != null)
@@ -811,9 +811,14 @@ namespace MiscloseApp
 			{
 				MessageBox.Show("Error writing report: " + ex.Message);
 			}
-
-
-			Process.Start(reportFileName);
+			try
+			{
+				Process.Start(reportFileName);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show("Error opening report: " + ex.Message);
+			}
 		}
 
 		void lotComboBox1_KeyPress(System.Object sender, System.Windows.Forms.KeyPressEventArgs e)
