@@ -544,6 +544,7 @@ namespace MiscloseApp
 				}
 
 				tmp.CalculateMisclose();
+				jobData[i] = tmp;
 				Bearing miscloseBearing = new Bearing();
 				miscloseBearing.DValue = tmp.miscloseBearing;
 				double tmpArea = tmp.calc_area();
