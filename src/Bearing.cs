@@ -32,7 +32,7 @@ namespace MiscloseApp
 					string[] parts = numbers[0].Value.Split('.');
 					string mmss = (parts.Length > 1 ? parts[1] : "").PadRight(4, '0');
 					DValue = double.Parse(parts[0]) + double.Parse(mmss.Substring(0, 2)) / 60
-						+ double.Parse(mmss.Substring(2, 2) + "." + mmss.Substring(4) + "0", CultureInfo.InvariantCulture) / 3600;
+						+ double.Parse(mmss.Substring(2, 2) + "." + mmss.Substring(4), CultureInfo.InvariantCulture) / 3600;
 					return;
 				}
 				double degrees = 0;

@@ -951,6 +951,8 @@ namespace MiscloseApp
 						LotData tmp1 = jobData[j];
 						ComboAddItem(tmp1.name);
 					}
+					lotComboBox1.Text = newName;
+					lotComboBox1.SelectionStart = newName.Length;
 					break;
 				}
 			}

@@ -41,14 +41,7 @@ namespace MiscloseApp
 		{
 			double east = 0;
 			double north = 0;
-			for (int i = 0; i < bearList.Count; i++)
-			{
-				double lineEast = 0;
-				double lineNorth = 0;
-				Calcs.Radiate(bearList[i].DValue, distList[i], ref lineEast, ref lineNorth);
-				east += lineEast;
-				north += lineNorth;
-			}
+			Traverse(ref east, ref north);
 			miscloseDist = Math.Sqrt(east * east + north * north);
 			miscloseBearing = 0;
 			if (miscloseDist < 1e-9)
@@ -61,11 +54,9 @@ namespace MiscloseApp
 			miscloseBearing = back.DValue;
 		}
 
-		// twice the signed area inside the chords: negative when the points run clockwise
-		private double ShoelaceSum()
+		// runs the lines from (0, 0) to the end point; returns twice the signed area inside the chords, negative when clockwise
+		private double Traverse(ref double east, ref double north)
 		{
-			double east = 0;
-			double north = 0;
 			double sum = 0;
 			for (int i = 0; i < bearList.Count; i++)
 			{
@@ -81,7 +72,9 @@ namespace MiscloseApp
 
 		public double calc_area()
 		{
-			double sum = ShoelaceSum();
+			double east = 0;
+			double north = 0;
+			double sum = Traverse(ref east, ref north);
 			double area = Math.Abs(sum) / 2;
 			for (int i = 0; i < bearList.Count; i++)
 			{
@@ -100,7 +93,9 @@ namespace MiscloseApp
 
 		public bool CheckClockwise()
 		{
-			return ShoelaceSum() < 0;
+			double east = 0;
+			double north = 0;
+			return Traverse(ref east, ref north) < 0;
 		}
 
 		public string GetRightGoingAngleString(int j)

@@ -90,6 +90,7 @@ namespace MiscloseApp.Tests
 			Raise(combo, "OnKeyDown", new KeyEventArgs(Keys.A));
 			combo.Text = "LOT 7A";
 			Raise(combo, "OnKeyUp", new KeyEventArgs(Keys.A));
+			Assert.Equal("LOT 7A", combo.Text);
 			Assert.Equal(new[] { "LOT 7A", "LOT 8" }, form.entryForm.jobData.Select(lot => lot.name).OrderBy(name => name));
 
 			combo.Text = "LOT 8";
