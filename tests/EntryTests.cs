@@ -1,6 +1,8 @@
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using MiscloseApp;
 using Xunit;
 
@@ -100,6 +102,22 @@ namespace MiscloseApp.Tests
 			combo.SelectedIndex = 0;
 			Raise(combo, "OnKeyPress", new KeyPressEventArgs('.'));
 			Assert.Empty(form.entryForm.jobData);
+			form.Close();
+		}
+
+		[Fact]
+		public void EntryWindowRemembersItsPlaceAndSize()
+		{
+			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Lantevex\LotChecker", false);
+			Form1 form = Start();
+			Assert.Equal(new Point(20, 60), form.entryForm.Location);
+			form.entryForm.Location = new Point(300, 400);
+			form.entryForm.Size = new Size(500, 300);
+			form.Close();
+
+			form = Start();
+			Assert.Equal(new Point(300, 400), form.entryForm.Location);
+			Assert.Equal(500, form.entryForm.Width);
 			form.Close();
 		}
 	}
