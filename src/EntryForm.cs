@@ -72,6 +72,7 @@ namespace MiscloseApp
 			{
 				regKey.SetValue("EntryWidth", Width);
 				regKey.SetValue("EntryHeight", Height);
+				regKey.Close();
 			}
 		}
 
@@ -82,6 +83,7 @@ namespace MiscloseApp
 			{
 				regKey.SetValue("EntryX", Location.X);
 				regKey.SetValue("EntryY", Location.Y);
+				regKey.Close();
 			}
 		}
 
@@ -309,8 +311,9 @@ namespace MiscloseApp
 					formatter.Serialize(fileStream, layoutName);
 				}
 			}
-			catch (IOException)
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
 			{
+				System.Windows.Forms.MessageBox.Show("Error saving lotcheck file: " + ex.Message);
 			}
 		}
 
@@ -321,11 +324,12 @@ namespace MiscloseApp
 
 			try
 			{
-				using (System.IO.Stream fileStream = File.Open(filePath, FileMode.Open))
+				using (System.IO.Stream fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read))
 				{
 					if (fileStream.Length > 0)
 					{
 						BinaryFormatter formatter = new BinaryFormatter();
+						formatter.Binder = new LotFileBinder();
 						try
 						{
 							int saveType = (int)formatter.Deserialize(fileStream);
@@ -352,11 +356,12 @@ namespace MiscloseApp
 			try
 			{
 
-				using (System.IO.Stream fileStream = File.Open(filePath, FileMode.Open))
+				using (System.IO.Stream fileStream = File.Open(filePath, FileMode.Open, FileAccess.Read))
 				{
 					if (fileStream.Length > 0)
 					{
 						BinaryFormatter formatter = new BinaryFormatter();
+						formatter.Binder = new LotFileBinder();
 
 						try
 						{
@@ -440,7 +445,10 @@ namespace MiscloseApp
 					}
 				}
 			}
-			catch (IOException) { }
+			catch (IOException ex)
+			{
+				System.Windows.Forms.MessageBox.Show("Error reading lotcheck file: " + ex.Message);
+			}
 		}
 
 		public void Save(string fileName, string dwgName, string layoutName)
@@ -811,6 +819,7 @@ namespace MiscloseApp
 			catch (Exception ex)
 			{
 				MessageBox.Show("Error writing report: " + ex.Message);
+				return;
 			}
 			try
 			{

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using MiscloseApp;
 using PdfSharp.Fonts;
@@ -9,8 +11,22 @@ using Xunit;
 
 namespace MiscloseApp.Tests
 {
+	[Serializable]
+	public class NotALot
+	{
+		public static bool Made;
+
+		[OnDeserialized]
+		void Deserialized(StreamingContext context)
+		{
+			Made = true;
+		}
+	}
+
 	public class JobTests
 	{
+		static int messages;
+
 		static JobTests()
 		{
 			GlobalFontSettings.FontResolver = new FontResolver();
@@ -34,6 +50,7 @@ namespace MiscloseApp.Tests
 					}
 					else if (form.GetType().Name == "MessageBoxForm")
 					{
+						messages++;
 						form.Close();
 					}
 				}
@@ -91,6 +108,32 @@ namespace MiscloseApp.Tests
 			Assert.Contains("Closure of LOT 7 in job.lcj", text);
 			Assert.Matches("Radius: 20.000 +Arc Distance: 31.416", text);
 			Assert.Contains("Closure of LOT 8 in job.lcj", text);
+			form.Close();
+		}
+
+		[Fact]
+		public void FailedSavesAreShownAndJobFilesHoldOnlyLots()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lcj");
+			Form1 form = EntryTests.Start();
+			EntryTests.Pick(form, EntryTests.Lot8);
+			MenuWithDialog(form, "saveJobToolStripMenuItem", path);
+			int shown = messages;
+			using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				MenuWithDialog(form, "saveJobToolStripMenuItem", path);
+			}
+			Assert.Equal(shown + 1, messages);
+
+			using (Stream stream = File.Create(path))
+			{
+				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Serialize(stream, 3);
+				formatter.Serialize(stream, new NotALot());
+			}
+			MenuWithDialog(form, "openJobToolStripMenuItem", path);
+			Assert.False(NotALot.Made);
+			Assert.Equal(shown + 2, messages);
 			form.Close();
 		}
 	}
