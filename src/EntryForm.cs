@@ -49,13 +49,10 @@ namespace MiscloseApp
 				int width = (int)regKey.GetValue("EntryWidth", 400);
 				int height = (int)regKey.GetValue("EntryHeight", 350);
 				this.Size = new Size(width, height);
-				Point myPt = new Point(EntryX, EntryY);
-				this.StartPosition = FormStartPosition.Manual;
-				this.Location = myPt;
+				this.Location = new Point(EntryX, EntryY);
 				if (EntryX == 0 && EntryY == 0)
 				{
-					Point pt = new Point(form.Location.X + 20, form.Location.Y + 60);
-					this.Location = pt;
+					this.Location = new Point(form.Location.X + 20, form.Location.Y + 60);
 				}
 			}
 			this.SizeChanged += new System.EventHandler(EntryForm_SizeChanged);
@@ -254,14 +251,11 @@ namespace MiscloseApp
 					int saveFileFormat = 3;
 					formatter.Serialize(fileStream, saveFileFormat);
 
-					String tempDwgPath = dwgPath;
-
 					if (saveFileFormat == 3)
 					{
-						formatter.Serialize(fileStream, tempDwgPath);
+						formatter.Serialize(fileStream, dwgPath);
 					}
-					int count = jobData.Count;
-					formatter.Serialize(fileStream, count);
+					formatter.Serialize(fileStream, jobData.Count);
 
 					for (int i = 0; i < jobData.Count; i++)
 					{
@@ -517,8 +511,7 @@ namespace MiscloseApp
 			{
 				for (int j = i + 1; j < jobData.Count; j++)
 				{
-					string ii = jobData[i].name;
-					if (jobData[j].name.CompareTo(ii) < 0)
+					if (jobData[j].name.CompareTo(jobData[i].name) < 0)
 					{
 						LotData tmp = jobData[i];
 						jobData[i] = jobData[j];
@@ -534,7 +527,7 @@ namespace MiscloseApp
 				if (i == 0 || yPt > 750)
 				{
 					if (yPt > 750) { gfx = XGraphics.FromPdfPage(document.AddPage()); yPt = 100; }
-					string str = $"Summary for {(String)fileName}";
+					string str = $"Summary for {fileName}";
 					gfx.DrawString(str, bfont, XBrushes.Black, new XRect(20, 50, 0, 0), XStringFormats.Default);
 
 					str = "Parcel            Closure        Area";
@@ -586,9 +579,8 @@ namespace MiscloseApp
 
 				string lineStr = $"{nm}     {miscloseBearing.SValue}  ";
 				gfx.DrawString(lineStr, bfont, XBrushes.Black, new XRect(40, yPt, 0, 0), XStringFormats.Default);
-				XSize xz;
-				xz = gfx.MeasureString(lineStr, bfont);
-				XSize xzt = new XSize();
+				XSize xz = gfx.MeasureString(lineStr, bfont);
+				XSize xzt;
 				string distStr;
 				if (form1.Registered == true)
 				{
@@ -608,8 +600,7 @@ namespace MiscloseApp
 					gfx.DrawString(distStr, bfont, XBrushes.Black, new XRect(40 + (xz.Width), yPt, 0, 0), XStringFormats.Default);
 					xzt = gfx.MeasureString(distStr, bfont);
 				}
-				string areaStr1 = $"{areaStr:000.0}";
-				gfx.DrawString(areaStr1, bfont, XBrushes.Black, new XRect(40 + (xz.Width) + (xzt.Width), yPt, 0, 0), XStringFormats.Default);
+				gfx.DrawString(areaStr, bfont, XBrushes.Black, new XRect(40 + (xz.Width) + (xzt.Width), yPt, 0, 0), XStringFormats.Default);
 				//print bearing, distance, area
 				yPt += 15;
 			}
@@ -636,7 +627,7 @@ namespace MiscloseApp
 				string str = $"=========================================================================";
 				gfx.DrawString(str, bfont, XBrushes.Black, 20, yPt);
 
-				string closureStr = $"Closure of {tmp.name} in {(String)fileName}";
+				string closureStr = $"Closure of {tmp.name} in {fileName}";
 				yPt += 15;
 				gfx.DrawString(closureStr, bfont, XBrushes.Black, 20, yPt);
 				yPt += 15;
@@ -650,9 +641,7 @@ namespace MiscloseApp
 
 				double OffsetEast = 0;
 				double OffsetNorth = 0;
-				bool isClockwise = true;
-
-				isClockwise = tmp.CheckClockwise();
+				bool isClockwise = tmp.CheckClockwise();
 
 
 				for (int j = 0; j < tmp.bearList.Count; j++)
@@ -669,7 +658,7 @@ namespace MiscloseApp
 						double radDist = tmp.radList[j];
 						if (Math.Abs(arcDist) > .001 && Math.Abs(radDist) > .001)
 						{
-							string curveStr = $"{String.Format("{0,-3}  Radius: {1:0.000}  Arc Distance: {2:0.000}", j + 1, radDist, arcDist)}";
+							string curveStr = String.Format("{0,-3}  Radius: {1:0.000}  Arc Distance: {2:0.000}", j + 1, radDist, arcDist);
 
 							gfx.DrawString(curveStr, bfont, XBrushes.Black, 20, yPt);
 							yPt += 15;
@@ -790,8 +779,7 @@ namespace MiscloseApp
 					gfx.DrawString(str, bfont, XBrushes.Black, 20, yPt);
 				}
 				yPt += 30;
-				DateTime presDate = DateTime.Now;
-				string dateStr = $"Printed on {presDate}";
+				string dateStr = $"Printed on {DateTime.Now}";
 				gfx.DrawString(dateStr, bfont, XBrushes.Black, new XRect(20, yPt, 0, 0), XStringFormats.Default);
 			}
 			string reportFileName = "";
@@ -919,8 +907,7 @@ namespace MiscloseApp
 					ComboClear();
 					for (int j = 0; j < jobData.Count; j++)
 					{
-						LotData tmp = jobData[j];
-						ComboAddItem(tmp.name);
+						ComboAddItem(jobData[j].name);
 					}
 					if (jobData.Count > 0)
 					{
@@ -957,8 +944,7 @@ namespace MiscloseApp
 					ComboClear();
 					for (int j = 0; j < jobData.Count; j++)
 					{
-						LotData tmp1 = jobData[j];
-						ComboAddItem(tmp1.name);
+						ComboAddItem(jobData[j].name);
 					}
 					lotComboBox1.Text = newName;
 					lotComboBox1.SelectionStart = newName.Length;
