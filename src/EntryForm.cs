@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static System.Collections.Specialized.BitVector32;
 using Microsoft.Win32;
-using System.Runtime.CompilerServices;
 using WW.Cad.Drawing;
 using System.Drawing;
 using WW.Cad.Base;
@@ -624,7 +622,7 @@ namespace MiscloseApp
 				}
 
 				yPt += 50;
-				string str = $"=========================================================================";
+				string str = "=========================================================================";
 				gfx.DrawString(str, bfont, XBrushes.Black, 20, yPt);
 
 				string closureStr = $"Closure of {tmp.name} in {fileName}";
@@ -775,7 +773,7 @@ namespace MiscloseApp
 				else
 				{
 					yPt += 15;
-					str = $"Lot closes.";
+					str = "Lot closes.";
 					gfx.DrawString(str, bfont, XBrushes.Black, 20, yPt);
 				}
 				yPt += 30;
