@@ -338,7 +338,7 @@ namespace MiscloseApp
 					}
 				}
 			}
-			catch (IOException) { }
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException) { }
 			return (realDwgPath);
 		}
 
@@ -437,7 +437,7 @@ namespace MiscloseApp
 					}
 				}
 			}
-			catch (IOException ex)
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
 			{
 				System.Windows.Forms.MessageBox.Show("Error reading lotcheck file: " + ex.Message);
 			}
